@@ -137,7 +137,7 @@ namespace Plugin
             // Flushes pending Sentry events before unload; after this the static Log no longer
             // writes to these sinks, so later messages go to the host log.
             Log.CloseAndFlush();
-            PluginContext.Log.Info($"Plugin stopped.");
+            PluginContext.Log.Info("Plugin stopped.");
         }
     }
 }
